@@ -1,0 +1,8 @@
+namespace FalconDigital;
+
+    public partial class Resource : _Microsoft.Android.Resource.Designer.ResourceConstant
+    {
+        public Resource()
+        {
+        }
+    }
