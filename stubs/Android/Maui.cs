@@ -56,17 +56,16 @@ namespace Microsoft.Maui
 
         private static void GiveHandlers(Element element, IMauiContext context)
         {
-            if (element.Handler is null)
-            {
-                IElementHandler? handler = element switch
+            if (element.Handler is null && element switch
                 {
                     NavigationPage => new StandInNavigationHandler(),
                     Page => new StandInPageHandler(),
                     Controls.WebView => new StandInWebViewHandler(),
-                    _ => null
-                };
-                handler?.SetMauiContext(context);
-                if (handler is not null) element.Handler = handler;
+                    _ => (IElementHandler?)null
+                } is { } handler)
+            {
+                handler.SetMauiContext(context);
+                element.Handler = handler;
             }
             foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
                 GiveHandlers(child, context);

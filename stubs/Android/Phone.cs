@@ -157,8 +157,9 @@ public static class Phone
             case "wait": Wait(long.Parse(rest)); break;
             case "type": ((Entry)Find(name)).Text = text; break;
             case "tap":
-                if (Find(rest) is RadioButton radio) radio.IsChecked = true;
-                else ((IButton)Find(rest)).Clicked();
+                var touched = Find(rest);
+                if (touched is RadioButton radio) radio.IsChecked = true;
+                else ((IButton)touched).Clicked();
                 break;
             case "back": Foreground?.OnBackPressed(); break;
             case "up":
