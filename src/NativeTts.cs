@@ -12,7 +12,8 @@ namespace FalconDigital;
 public sealed class NativeTts : Java.Lang.Object, TextToSpeech.IOnInitListener
 {
     /// <summary>
-    /// Guards only creation, so each process has one instance.
+    /// Guards creation, so each process has one instance, and the pending text, so the engine's
+    /// init callback cannot drain it between a speak call's ready check and its store.
     /// </summary>
     private static readonly object Gate = new();
     private static NativeTts? _instance;
@@ -90,8 +91,12 @@ public sealed class NativeTts : Java.Lang.Object, TextToSpeech.IOnInitListener
         }
 
         // Speaks the text that arrived while the engine was still starting.
-        var pending = _pending;
-        _pending = null;
+        string? pending;
+        lock (Gate)
+        {
+            pending = _pending;
+            _pending = null;
+        }
         if (!string.IsNullOrWhiteSpace(pending))
         {
             SpeakCore(pending);
@@ -103,10 +108,13 @@ public sealed class NativeTts : Java.Lang.Object, TextToSpeech.IOnInitListener
         var raw = (text ?? "").Trim();
         if (raw.Length == 0) return;
 
-        if (!_ready || _tts is null)
+        lock (Gate)
         {
-            _pending = raw;
-            return;
+            if (!_ready || _tts is null)
+            {
+                _pending = raw;
+                return;
+            }
         }
 
         try
