@@ -12,7 +12,7 @@ public partial class SettingsPage : ContentPage
 
     private void LoadFromPreferences()
     {
-        if (KioskSettings.Mode == "local")
+        if (KioskSettings.Mode == KioskSettings.ModeLocal)
         {
             rbLocal.IsChecked = true;
         }
